@@ -1,0 +1,18 @@
+using System.Numerics;
+using Nethereum.Hex.HexTypes;
+using Nethereum.ABI.FunctionEncoding.Attributes;
+
+namespace Blockchain.Contracts.MarketPlace.ContractDefinition
+{
+    public class MarketTokenPriceOutputDTO : MarketTokenPriceOutputDTOBase { }
+
+    /// <summary>
+    /// A single uint256 result.
+    /// </summary>
+    [FunctionOutput]
+    public class MarketTokenPriceOutputDTOBase : IFunctionOutputDTO 
+    {
+        [Parameter("uint256", "", 1)]
+        public virtual BigInteger ReturnValue1 { get; set; }
+    }
+}

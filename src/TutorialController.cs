@@ -1,0 +1,16 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class TutorialController : MonoBehaviour
+{
+    public void Awake()
+    {
+        // Closes any modal left open from the previous scene.
+        Static.modal.Close();
+    }
+    public void HomePressed()
+    {
+        SceneManager.LoadScene("GameMenu");
+    }
+
+}
