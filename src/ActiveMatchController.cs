@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using TMPro;
 using Roshambo.Networking;
 using Nethereum.Contracts.ContractHandlers;
-using Roshambo.GameEvents;
 using Nethereum.JsonRpc.Client;
 using static Roshambo.Networking.ServerManager;
 
@@ -105,7 +104,7 @@ public class ActiveMatchController : MonoBehaviour
         foreach (var matchData in Static.MatchHistory)
         {
             // Only active matches and those still waiting for a player are listed.
-            if (matchData.status == RSBE.MATCH_STATUS.ACTIVE || matchData.status == RSBE.MATCH_STATUS.AWAITING_PLAYER)
+            if (matchData.status == RSBE.MATCH_STATUS.ACTIVE || matchData.status == RSBE.MATCH_STATUS.WAITING)
             {
                 var m = Instantiate(ListingPrefab, ScrollContent.transform).GetComponent<MatchListing>();
                 m.LoadMatch(matchData);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Roshambo.Networking;
 using Roshambo.Scripts.Gameplay;
-using Roshambo.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -69,7 +68,7 @@ public class CardSelectController : MonoBehaviour
 
         foreach(MatchData match in Static.MatchHistory)
         { 
-            if(match.status == MATCH_STATUS.ACTIVE || match.status == MATCH_STATUS.MATCH_CREATED)
+            if(match.status == MATCH_STATUS.ACTIVE || match.status == MATCH_STATUS.WAITING)
             {
                 // A leading "* " marks matches that already have at least one card chosen.
                 // Substring(0,5) throws if an id is shorter than five characters.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using Roshambo.UI;
 
 /// <summary>
 /// Base menu panel; each starts hidden and is shown by a controller.

@@ -5,7 +5,6 @@ using System.Threading;
 using UnityEngine.SceneManagement;
 using TMPro;
 using System.Collections;
-using Nethereum.HdWallet;
 using System;
 using Roshambo.Blockchain;
 using Roshambo.Networking;

@@ -20,7 +20,7 @@ public class StarArc : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
         // The opponent's arc is mirrored on x so its stars bow toward the other side.
-        if (side == RSBE.SIDE.MAIN)
+        if (side == RSBE.SIDE.PLAYER)
         {
             transform.localScale = new Vector3(1, 1, 1);
         }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Numerics;
 using Blockchain.Contracts.RPS.ContractDefinition;
 using UnityEngine;
-using Nethereum.Unity.Contracts;
 using Nethereum.Contracts.ContractHandlers;
 using Nethereum.JsonRpc.UnityClient;
 using Nethereum.RPC.Eth.DTOs;

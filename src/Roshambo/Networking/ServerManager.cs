@@ -178,7 +178,7 @@ namespace Roshambo.Networking
                     try
                     {
                         int pos = Convert.ToInt32(roundResponse["P1_position"]);
-                        GameplayManager.instance.setCurrentMove(GameplayManager.instance.player.data.number == 1 ? RSBE.SIDE.SELF : RSBE.SIDE.OPPONENT, pos);
+                        GameplayManager.instance.setCurrentMove(GameplayManager.instance.player.data.number == 1 ? RSBE.SIDE.PLAYER : RSBE.SIDE.OPPONENT, pos);
                     }
                     catch
                     {
@@ -192,7 +192,7 @@ namespace Roshambo.Networking
                     try
                     {
                         int pos = Convert.ToInt32(roundResponse["P2_position"]);
-                        GameplayManager.instance.setCurrentMove(GameplayManager.instance.player.data.number == 2 ? RSBE.SIDE.SELF : RSBE.SIDE.OPPONENT, pos);
+                        GameplayManager.instance.setCurrentMove(GameplayManager.instance.player.data.number == 2 ? RSBE.SIDE.PLAYER : RSBE.SIDE.OPPONENT, pos);
                     }
                     catch
                     {
