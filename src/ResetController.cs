@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
+using Roshambo.Networking;
 
 public class ResetController : MonoBehaviour
 {
@@ -18,11 +19,30 @@ public class ResetController : MonoBehaviour
     [SerializeField]
     Spinner spinner;
     /// <summary>
-    /// Submitting does nothing beyond a warning, so the fields and spinner are never used.
+    /// Sends the code and the new password, hashed as at sign-up, for the e-mail the reset was
+    /// asked for.
     /// </summary>
     public void submitPressed()
     {
-        Debug.LogWarning("Submit Reset Confirmation (Not Implemented)");
+        if (newPassword.text.Length < RSBE.PASSWORD_MIN_LENGTH)
+        {
+            validationMessage.text = Lang.Say("password_length_error");
+            return;
+        }
+        if (newPassword.text != passwordRepeat.text)
+        {
+            validationMessage.text = Lang.Say("password_mismatch");
+            return;
+        }
+        validationMessage.text = "";
+        submit.gameObject.SetActive(false);
+        spinner.Spin();
+        StartCoroutine(ServerManager.PasswordResetConfirmation(Static.email, verifyCode.text, Hasher.Hash(newPassword.text), (bool success) =>
+        {
+            spinner.Stop();
+            submit.gameObject.SetActive(true);
+            validationMessage.text = Lang.Say(success ? "reset_success" : "reset_failed");
+        }));
     }
 
 

@@ -12,7 +12,7 @@ namespace SimpleJSON
         /// <summary>Text that is no JSON gives a node holding nothing (it equals null).</summary>
         public static JSONNode Parse(string text)
         {
-            try { return new JSONNode(JToken.Parse(text)); }
+            try { return new JSONNode(JsonConvert.DeserializeObject<JToken>(text, new JsonSerializerSettings { DateParseHandling = DateParseHandling.None })); }
             catch (JsonException) { return new JSONNode(null); }
         }
     }

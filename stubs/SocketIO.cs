@@ -64,7 +64,7 @@ namespace BestHTTP.SocketIO
                     if (!result.EndOfMessage) continue;
                     var text = Encoding.UTF8.GetString(message.ToArray());
                     message.Clear();
-                    var array = JArray.Parse(text);
+                    var array = JsonConvert.DeserializeObject<JArray>(text, new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
                     var args = array.Skip(1).Select(Plain).ToArray();
                     UnityEngine.Engine.Post(() => Socket.Dispatch((string)array[0], new Packet(text), args));
                 }

@@ -1,5 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using Nethereum.Signer;
+using Roshambo.Networking;
+using ServerStandIn;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -7,31 +12,55 @@ using Xunit;
 [CollectionDefinition("Game", DisableParallelization = true)]
 public class GameCollection : ICollectionFixture<GameFixture> { }
 
-/// <summary>Settings once for every test: prefs in a fresh folder, the game pointed at this machine.</summary>
+/// <summary>
+/// Settings once for every test: the server stand-in on a free loopback port, prefs in a fresh
+/// folder, the game pointed at both.
+/// </summary>
 public class GameFixture
 {
-    static bool hooked;
+    static bool started;
+
+    /// <summary>Builders of the scenes a test needs, by scene name (any case), run when it loads.</summary>
+    public static readonly Dictionary<string, Action> OnLoad = new Dictionary<string, Action>(StringComparer.OrdinalIgnoreCase);
 
     public GameFixture()
     {
-        var data = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", data);
+        if (started) return;
+        started = true;
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", GameServer.Start(0));
         GameHost.Configure();
-        if (!hooked)
-        {
-            hooked = true;
-            SceneManager.sceneLoaded += GameHost.BuildScene;
-        }
+        SceneManager.sceneLoaded += GameHost.BuildScene;
+        SceneManager.sceneLoaded += (scene, mode) => { if (OnLoad.TryGetValue(scene.name, out var build)) build(); };
     }
 
-    /// <summary>A fresh engine and a new program start: prefs are read again from disk.</summary>
+    /// <summary>A fresh engine and a new program start: statics as at launch, prefs read again from disk.</summary>
     public static void Restart()
     {
         Engine.Reset();
+        OnLoad.Clear();
         PlayerPrefs.Reload();
-        Static.username = Static.email = Static.walletAddress = Static.PrivateKey = null;
+        Static.username = Static.email = Static.walletAddress = Static.PrivateKey = Static.sessionToken = null;
+        SetPassword(null);
         Static.playerData = null;
+        Static.MatchHistory = null;
+        Static.currentMatch = Static.nextMatch = MatchData.nullMatch;
+        Static.BurnLists = new Dictionary<string, List<int>>();
+        Storage.SavePW = false;
+        CardSelection.SelectedCards.Clear();
+        typeof(ServerManager).GetField("connected", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
     }
+
+    /// <summary>A device with nothing stored.</summary>
+    public static void ClearDevice()
+    {
+        Restart();
+        Directory.CreateDirectory(Application.persistentDataPath);
+        File.Delete(Path.Combine(Application.persistentDataPath, "prefs.json"));
+        PlayerPrefs.Reload();
+    }
+
+    static void SetPassword(string password) => typeof(Static).GetField("password", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, password);
 
     public static string ActiveScene => SceneManager.GetActiveScene().name;
 
@@ -41,11 +70,47 @@ public class GameFixture
         Assert.True(Engine.Run(condition, seconds), "Timed out waiting for " + what);
     }
 
+    public static void RunFor(double seconds) => Engine.Run(() => false, seconds);
+
     /// <summary>Starts the game from the Splash scene and waits for the main menu.</summary>
     public static void StartGame()
     {
         Restart();
         SceneManager.LoadScene("Splash");
         RunUntil(() => ActiveScene == "MainMenu", 10, "MainMenu");
+    }
+
+    /// <summary>A player known to the server, with a wallet whose key is stored on this device.</summary>
+    public static User NewPlayer(string name, bool savePassword = false)
+    {
+        var key = EthECKey.GenerateKey();
+        var user = new User
+        {
+            username = name, email = name + "@example.com", passwordHash = Hasher.Hash("secret" + name),
+            publickey = key.GetPublicAddress(),
+        };
+        lock (GameServer.Lock)
+        {
+            foreach (var type in GameServer.CardTypes) GameServer.GiveCards(user, type, GameServer.StartingCardsPerType);
+            GameServer.Users.Add(user);
+        }
+        Restart();
+        Storage.Init();
+        Static.username = name;
+        Static.email = user.email;
+        Static.walletAddress = user.publickey;
+        Static.PrivateKey = Nethereum.Hex.HexConvertors.Extensions.HexByteConvertorExtensions.ToHex(key.GetPrivateKeyAsBytes(), true);
+        SetPassword("secret" + name);
+        Storage.SavePW = savePassword;
+        Storage.SaveUserData();
+        return user;
+    }
+
+    /// <summary>Starts the game and signs the stored player in (quick login), up to the game menu with the player's data.</summary>
+    public static void SignIn(User user)
+    {
+        StartGame();
+        Engine.Post(() => Static.routines.StartCoroutine(ServerManager.automateLogin(user.email, "secret" + user.username)));
+        RunUntil(() => ActiveScene == "GameMenu" && Static.playerData != null, 10, "GameMenu");
     }
 }

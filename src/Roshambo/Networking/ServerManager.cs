@@ -612,7 +612,7 @@ namespace Roshambo.Networking
             yield return null;
         }
 
-        public static IEnumerator PasswordResetConfirmation(string email, string code, string newPassword, Action callback)
+        public static IEnumerator PasswordResetConfirmation(string email, string code, string newPassword, Action<bool> callback)
         {
             var form = new Dictionary<string, string>
             {
@@ -623,6 +623,7 @@ namespace Roshambo.Networking
             // The data goes in headers because this request is a DELETE with no body; the form
             // dictionary is not sent.
             var req = UnityWebRequest.Delete(API.RESET_PASSWORD);
+            req.downloadHandler = new DownloadHandlerBuffer();
             
             req.SetRequestHeader("key", code);
             req.SetRequestHeader("newPass", newPassword);
@@ -644,7 +645,7 @@ namespace Roshambo.Networking
             {
                 Debug.Log("Response " + req.responseCode);
             }
-            callback();
+            callback(req.responseCode == 201);
             yield return null;
         }
 
