@@ -10,8 +10,6 @@ using static GameFixture;
 [Collection("Game")]
 public class AccountTests
 {
-    static string Unique(string name) => name + Guid.NewGuid().ToString("N").Substring(0, 6);
-
     [Fact]
     public void MainMenuShowsVersionQuickLoginWithSavedPasswordAndDeletesAfterTwoConfirmations()
     {

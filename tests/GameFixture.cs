@@ -34,11 +34,11 @@ public class GameFixture
         SceneManager.sceneLoaded += (scene, mode) => { if (OnLoad.TryGetValue(scene.name, out var build)) build(); };
     }
 
-    /// <summary>A fresh engine and a new program start: statics as at launch, prefs read again from disk.</summary>
+    /// <summary>A fresh engine and a new program start: statics as at launch, prefs read again from disk.
+    /// The scene builders set in OnLoad stay.</summary>
     public static void Restart()
     {
         Engine.Reset();
-        OnLoad.Clear();
         PlayerPrefs.Reload();
         Static.username = Static.email = Static.walletAddress = Static.PrivateKey = Static.sessionToken = null;
         SetPassword(null);
@@ -48,13 +48,15 @@ public class GameFixture
         Static.BurnLists = new Dictionary<string, List<int>>();
         Storage.SavePW = false;
         CardSelection.SelectedCards.Clear();
+        typeof(CardSelectController).GetField("currentIndex", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0);
         typeof(ServerManager).GetField("connected", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
     }
 
-    /// <summary>A device with nothing stored.</summary>
+    /// <summary>A device with nothing stored, and no scene built but the host's.</summary>
     public static void ClearDevice()
     {
         Restart();
+        OnLoad.Clear();
         Directory.CreateDirectory(Application.persistentDataPath);
         File.Delete(Path.Combine(Application.persistentDataPath, "prefs.json"));
         PlayerPrefs.Reload();
@@ -80,21 +82,50 @@ public class GameFixture
         RunUntil(() => ActiveScene == "MainMenu", 10, "MainMenu");
     }
 
-    /// <summary>A player known to the server, with a wallet whose key is stored on this device.</summary>
-    public static User NewPlayer(string name, bool savePassword = false)
+    public static string Unique(string name) => name + Guid.NewGuid().ToString("N").Substring(0, 6);
+
+    /// <summary>A player known to the server (password "secret" + name), with a new wallet.</summary>
+    public static User ServerUser(string name, EthECKey key = null)
     {
-        var key = EthECKey.GenerateKey();
         var user = new User
         {
             username = name, email = name + "@example.com", passwordHash = Hasher.Hash("secret" + name),
-            publickey = key.GetPublicAddress(),
+            publickey = (key ?? EthECKey.GenerateKey()).GetPublicAddress(),
         };
         lock (GameServer.Lock)
         {
             foreach (var type in GameServer.CardTypes) GameServer.GiveCards(user, type, GameServer.StartingCardsPerType);
             GameServer.Users.Add(user);
         }
+        return user;
+    }
+
+    /// <summary>A match on the server between two players, running its first round.</summary>
+    public static Match ServerMatch(User first, User second, string status = "active", string firstLayout = "", string secondLayout = "")
+    {
+        var match = new Match
+        {
+            id = Guid.NewGuid().ToString("N"), type = "short", status = status, roundLength = GameServer.ShortRound,
+            players = new[] { first.username, second?.username ?? "" }, layouts = new[] { firstLayout, secondLayout },
+        };
+        if (status != "waiting")
+        {
+            match.start = match.roundStart = DateTime.UtcNow;
+            match.currentRound = 1;
+        }
+        lock (GameServer.Lock) GameServer.Matches.Add(match);
+        return match;
+    }
+
+    public const string FullLayout = "[true,true,true,true,true,true,true,true,true]";
+
+    /// <summary>A player known to the server, with a wallet whose key is stored on this device.</summary>
+    public static User NewPlayer(string name, bool savePassword = false)
+    {
+        var key = EthECKey.GenerateKey();
+        var user = ServerUser(name, key);
         Restart();
+        OnLoad.Clear();
         Storage.Init();
         Static.username = name;
         Static.email = user.email;
