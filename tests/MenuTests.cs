@@ -118,7 +118,7 @@ public class MenuTests
         RunUntil(() => ActiveScene == "Gameplay", 10, "Gameplay");
         Assert.Equal("active", match.status);
         Assert.Equal("[false,false,true,false,false,false,false,false,false]", match.layouts[0]);
-        Assert.Equal(bob.user.username, (string)bob.Got("start_match_response")["username"]);
+        Assert.Contains(bob.received, r => r.name == "start_match_response" && (string)r.data["username"] == bob.user.username);
         bob.Close();
     }
 
