@@ -139,7 +139,7 @@ public class AccountTests
         StartGame();
         Engine.Post(() => Static.routines.StartCoroutine(Roshambo.Networking.ServerManager.automateLogin(user.email, "secret" + user.username)));
         RunUntil(() => Scenes.ModalHeader == Lang.Say("wrong_wallet_header"));
-        RunUntil(() => user.token == null);
+        RunUntil(() => user.tokens.Count == 0);
         Assert.Null(Static.playerData);
         Assert.Equal("MainMenu", ActiveScene);
     }
@@ -198,6 +198,6 @@ public class AccountTests
         RunUntil(() => ActiveScene == "GameMenu");
 
         modalMenu.LogOutPressed();
-        RunUntil(() => ActiveScene == "MainMenu" && user.token == null);
+        RunUntil(() => ActiveScene == "MainMenu" && user.tokens.Count == 0);
     }
 }

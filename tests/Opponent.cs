@@ -8,17 +8,18 @@ using ServerStandIn;
 public class Opponent
 {
     public readonly User user;
+    readonly string token = Guid.NewGuid().ToString("N");
     readonly SocketManager manager;
     public readonly List<(string name, Dictionary<string, object> data)> received = new List<(string, Dictionary<string, object>)>();
 
     public Opponent(string name)
     {
         user = GameFixture.ServerUser(name);
-        lock (GameServer.Lock) user.token = Guid.NewGuid().ToString("N");
+        lock (GameServer.Lock) user.tokens.Add(token);
         manager = new SocketManager(new Uri(Static.serverUrl + "/socket.io/"));
         foreach (var e in new[] { "Connection", "new_match_response", "start_match_response", "enter_match_response", "move_response", "round_results", "roundDetails_response" })
             manager.Socket.On(e, (socket, packet, args) => received.Add((e, args.FirstOrDefault() as Dictionary<string, object>)));
-        manager.Socket.Emit("handler", user.token);
+        manager.Socket.Emit("handler", token);
         GameFixture.RunUntil(() => Got("Connection") != null, 5, "opponent connection");
     }
 
@@ -26,7 +27,7 @@ public class Opponent
 
     public void Emit(string name, string gameid = null, params (string key, object value)[] fields)
     {
-        var data = new Dictionary<string, object> { ["jwt_token"] = user.token, ["username"] = user.username, ["publickey"] = user.publickey, ["match_type"] = "short" };
+        var data = new Dictionary<string, object> { ["jwt_token"] = token, ["username"] = user.username, ["publickey"] = user.publickey, ["match_type"] = "short" };
         if (gameid != null) data["gameid"] = gameid;
         foreach (var (key, value) in fields) data[key] = value;
         manager.Socket.Emit(name, data);

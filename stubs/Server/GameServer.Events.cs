@@ -19,7 +19,8 @@ namespace ServerStandIn
             var data = args.FirstOrDefault() as JObject;
             if (name == "handler")
             {
-                c.user = Users.Find(u => u.token != null && u.token == (string)args[0]);
+                c.token = (string)args[0];
+                c.user = Users.Find(u => u.tokens.Contains(c.token));
                 if (c.user != null) Send(c, "Connection", UserData(c.user));
                 return;
             }
@@ -32,7 +33,7 @@ namespace ServerStandIn
                     Send(c, "server_time_response", new { date = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fff") });
                     break;
                 case "logoff":
-                    user.token = null;
+                    user.tokens.Remove(c.token);
                     c.user = null;
                     Send(c, "Disconnect_response", new { });
                     break;

@@ -24,7 +24,9 @@ namespace ServerStandIn
 {
     public class User
     {
-        public string username, email, passwordHash, publickey, token;
+        public string username, email, passwordHash, publickey;
+        /// <summary>The session tokens signed in and not logged off.</summary>
+        public HashSet<string> tokens = new HashSet<string>();
         public int stars = 5, cardDebt;
         public Dictionary<string, List<int>> cards = GameServer.CardTypes.ToDictionary(t => t, t => new List<int>());
         public List<int> usedCards = new List<int>();
@@ -55,6 +57,7 @@ namespace ServerStandIn
     {
         public WebSocket socket;
         public User user;
+        public string token;
         public readonly SemaphoreSlim sending = new SemaphoreSlim(1);
     }
 
@@ -99,7 +102,7 @@ namespace ServerStandIn
         static User ByBearer(HttpRequest r)
         {
             var token = r.Headers.Authorization.ToString().Replace("Bearer ", "");
-            return Users.Find(u => u.token != null && u.token == token);
+            return Users.Find(u => u.tokens.Contains(token));
         }
 
         public static void GiveCards(User user, string type, int count)
@@ -122,8 +125,9 @@ namespace ServerStandIn
                 {
                     var user = Users.Find(u => u.email == form["email"] && u.passwordHash == form["password"]);
                     if (user == null) return Json(401, new { message = "Invalid e-mail or password" });
-                    user.token = Guid.NewGuid().ToString("N");
-                    return Results.Text(user.token, "text/plain", null, 201);
+                    var token = Guid.NewGuid().ToString("N");
+                    user.tokens.Add(token);
+                    return Results.Text(token, "text/plain", null, 201);
                 }
             });
             app.MapPost("/app/register/createUser", async (HttpRequest r) =>
