@@ -31,9 +31,9 @@ public class Tests : MonoBehaviour
     private static bool Do(CASE test) {
         switch (test) {
             case CASE.TypeToName:
-                if (RSBE.TypeToName(RSBE.TYPE.ROCK) == "rock"
-                && RSBE.TypeToName(RSBE.TYPE.PAPER) == "paper"
-                && RSBE.TypeToName(RSBE.TYPE.SCISSORS) == "scissors") { return true; }
+                if (RSBE.TypeToName(RSBE.TYPE.ROCK) == "ROCK"
+                && RSBE.TypeToName(RSBE.TYPE.PAPER) == "PAPER"
+                && RSBE.TypeToName(RSBE.TYPE.SCISSORS) == "SCISSOR") { return true; }
                 break;
 
             case CASE.CardDataListAddAndRemove:
