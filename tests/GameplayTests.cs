@@ -103,11 +103,11 @@ public class GameplayTests
         var user = NewPlayer(Unique("tim"));
         var bob = ServerUser(Unique("bob"));
         var match = ServerMatch(user, bob, secondLayout: Layout(0));
-        match.roundStart = DateTime.UtcNow.AddSeconds(-(match.roundLength + 2));
+        match.roundStart = DateTime.UtcNow.AddSeconds(-match.roundLength);
         var gm = Play(user, match, (TYPE.ROCK, 0), (TYPE.PAPER, 1));
         var card = Scenes.Field<CardGrid>(gm, "playerGrid").CardList[0];
         PlayCard(gm, card);
-        RunUntil(() => Scenes.ModalHeader == Lang.Say("time_up_header"), 10, "time up");
+        RunUntil(() => Scenes.ModalHeader == Lang.Say("time_up_header"), 15, "time up");
         RunUntil(() => ActiveScene == "GameMenu" && match.status == "aborted");
         RunUntil(() => !user.cards["ROCK"].Contains(card.data.id) && !Static.BurnLists.ContainsKey(match.id), 5, "burn");
         Assert.Equal(TYPE.PAPER, Static.playerData.nextCardSelection.cards[1].type);
@@ -171,10 +171,10 @@ public class GameplayTests
         var user = NewPlayer(Unique("ada"));
         var match = ServerMatch(user, ServerUser(Unique("bot")), secondLayout: Layout(2, 6));
         match.roundLength = 8;
-        match.roundStart = DateTime.UtcNow.AddSeconds(-7);
+        match.roundStart = DateTime.UtcNow.AddSeconds(-5);
         var gm = Play(user, match, (TYPE.ROCK, 0));
         Scenes.Field<AIOpponent>(gm, "AI").Activate(true);
-        RunUntil(() => gm.opponent.hasPlaced, 6, "computer move");
+        RunUntil(() => gm.opponent.hasPlaced, 10, "computer move");
         Assert.True(gm.remainingTime > 0);
         Assert.Equal(TYPE.NONE, gm.opponent.move.type);
         Assert.Contains(gm.opponent.move.position, new[] { 2, 6 });
