@@ -78,11 +78,7 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.EventSystems
 {
-    public class EventSystem : MonoBehaviour { }
-    public class PointerEventData
-    {
-        public PointerEventData(EventSystem eventSystem) { }
-    }
+    public class PointerEventData { }
     public interface IPointerDownHandler
     {
         void OnPointerDown(PointerEventData eventData);

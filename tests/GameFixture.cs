@@ -74,6 +74,18 @@ public class GameFixture
 
     public static void RunFor(double seconds) => Engine.Run(() => false, seconds);
 
+    /// <summary>What the game logs while the action runs, logging on.</summary>
+    public static string Logged(Action action)
+    {
+        var output = new StringWriter();
+        var console = Console.Out;
+        Console.SetOut(output);
+        Debug.unityLogger.logEnabled = true;
+        try { action(); }
+        finally { Debug.unityLogger.logEnabled = false; Console.SetOut(console); }
+        return output.ToString();
+    }
+
     /// <summary>Starts the game from the Splash scene and waits for the main menu.</summary>
     public static void StartGame()
     {

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Roshambo.Blockchain;
 using Roshambo.Scripts.Gameplay;
@@ -203,13 +202,8 @@ public class MarketTests
         RunUntil(() => Scenes.ModalHeader == Lang.Say("ReplenishedHeader"), 5, "replenish");
         Assert.Equal(2 * GameServer.StartingCardsPerType, user.cards["ROCK"].Count);
 
-        var output = new StringWriter();
-        var console = Console.Out;
-        Console.SetOut(output);
-        Debug.unityLogger.logEnabled = true;
-        try { OfflineSigning.Transaction().Wait(); }
-        finally { Debug.unityLogger.logEnabled = false; Console.SetOut(console); }
-        Assert.Matches("Signed transaction .* is: [0-9a-f]{100,}", output.ToString());
-        Assert.Matches("Predicted transaction hash: [0-9a-f]{64}", output.ToString());
+        var log = Logged(() => OfflineSigning.Transaction().Wait());
+        Assert.Matches("Signed transaction .* is: [0-9a-f]{100,}", log);
+        Assert.Matches("Predicted transaction hash: [0-9a-f]{64}", log);
     }
 }

@@ -11,18 +11,6 @@ using static GameFixture;
 [Collection("Game")]
 public class SharedTests
 {
-    /// <summary>What the game logs while the action runs, logging on.</summary>
-    static string Logged(Action action)
-    {
-        var output = new StringWriter();
-        var console = Console.Out;
-        Console.SetOut(output);
-        Debug.unityLogger.logEnabled = true;
-        try { action(); }
-        finally { Debug.unityLogger.logEnabled = false; Console.SetOut(console); }
-        return output.ToString();
-    }
-
     [Fact]
     public void ModalShowsMessagesOptionsMenuErrorsAndTheChainWorkPanel()
     {
