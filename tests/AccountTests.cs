@@ -38,6 +38,15 @@ public class AccountTests
         RunUntil(() => Scenes.ModalHeader == Lang.Say("REGISTRATION"));
     }
 
+    /// <summary>The main menu with the login form open, a wallet being stored on the device.</summary>
+    static Scenes.MainMenu OpenLoginForm()
+    {
+        var menu = Scenes.StartAtMainMenu();
+        menu.controller.OpenLogin();
+        RunUntil(() => menu.loginMenu.gameObject.activeSelf);
+        return menu;
+    }
+
     static void OpenRegisterForm(Scenes.MainMenu menu)
     {
         menu.controller.OpenRegistration(false);
@@ -108,9 +117,7 @@ public class AccountTests
     public void LoginChecksFieldsRefusesWrongPasswordThenSavesPasswordAndLoadsPlayer()
     {
         var user = NewPlayer(Unique("lia"));
-        var menu = Scenes.StartAtMainMenu();
-        menu.controller.OpenLogin();
-        RunUntil(() => menu.loginMenu.gameObject.activeSelf);
+        var menu = OpenLoginForm();
         string Message() => Scenes.Text(menu.login, "validationMessage");
         Assert.Equal(user.email, Scenes.Field<TMPro.TMP_InputField>(menu.login, "email").text);
 
@@ -157,9 +164,7 @@ public class AccountTests
     public void ForgottenPasswordIsResetWithTheIssuedCode()
     {
         var user = NewPlayer(Unique("rex"));
-        var menu = Scenes.StartAtMainMenu();
-        menu.controller.OpenLogin();
-        RunUntil(() => menu.loginMenu.gameObject.activeSelf);
+        var menu = OpenLoginForm();
         menu.login.ResetPressed();
         RunUntil(() => Scenes.ModalHeader == Lang.Say("reset_header"));
         Static.modal.ChooseOption(2);
