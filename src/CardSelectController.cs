@@ -36,7 +36,6 @@ public class CardSelectController : MonoBehaviour
 
     void Start()
     {
-        LoadMatchOptions();
         // Counts are refreshed again once fresh user data arrives, since the stock shown first may
         // be stale.
         ServerManager.RefreshUserdata(()=>{
@@ -50,6 +49,7 @@ public class CardSelectController : MonoBehaviour
         // directly.
         SelectionGrid.cardSelection = Static.playerData.nextCardSelection;
         SelectionGrid.loadCards();
+        LoadMatchOptions();
     }
     
     /// <summary>

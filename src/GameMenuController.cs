@@ -103,7 +103,7 @@ public class GameMenuController : MonoBehaviour
 
     public void StartMatch()
     {
-        StartCoroutine(ServerManager.GetMatchData(nextMatch.id,nextMatch=>{
+        StartCoroutine(ServerManager.GetMatchData(Static.nextMatch.id,nextMatch=>{
             Static.currentMatch = nextMatch;
             // Assigns the lambda parameter, not the field, which keeps its value.
             nextMatch = null;

@@ -189,7 +189,8 @@ public class LoginMenu : MonoBehaviour
         }
         else if(confirmation.choice == 2)
         {
-            StartCoroutine(ServerManager.PasswordForgotRequest(email.text,()=>{
+            Static.email = email.text.ToLower();
+            StartCoroutine(ServerManager.PasswordForgotRequest(Static.email,()=>{
                     Static.modal.ShowMessage(Lang.Say("reset_header"),Lang.Say("reset_confirmation"));
                     
                 }));

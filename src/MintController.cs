@@ -43,7 +43,7 @@ public class MintController : MonoBehaviour
         // the refresh above returns.
         foreach (var type in RSBE.CardTypes)
         {
-            PendingStock[type] = cardSelector.stock[type];
+            PendingStock[type] = Static.playerData.stock[type].Count;
         }
         StartCoroutine(refreshText());
         StartCoroutine(refreshBalances());
@@ -136,8 +136,10 @@ public class MintController : MonoBehaviour
             Static.modal.ShowBlockchainProcess(Lang.Say("minting").ToUpper());
             buyToken(token_type, (bool success) =>
             {
+                Static.modal.EndBlockchainProcess();
                 if (success)
                 {
+                    Static.modal.ShowMessage(Lang.Say("minted_confirmed_header"), Lang.Say("minted_confirmed_body"));
                     // The cooldown starts only after a successful mint, and one card is expected
                     // to appear in stock.
                     lastMint = DateTime.Now;
@@ -161,12 +163,6 @@ public class MintController : MonoBehaviour
                     Main.Error("Error minting token");
                 }
             });
-
-            // The process modal closes and success text shows after one second whatever the
-            // purchase outcome.
-            yield return new WaitForSeconds(1);
-            Static.modal.EndBlockchainProcess();
-            Static.modal.ShowMessage(Lang.Say("minted_confirmed_header"), Lang.Say("minted_confirmed_body"));
         }
     }
 

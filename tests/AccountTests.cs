@@ -165,6 +165,8 @@ public class AccountTests
     {
         var user = NewPlayer(Unique("rex"));
         var menu = OpenLoginForm();
+        Static.email = "";
+        Scenes.Type(menu.login, "email", user.email.ToUpper());
         menu.login.ResetPressed();
         RunUntil(() => Scenes.ModalHeader == Lang.Say("reset_header"));
         Static.modal.ChooseOption(2);

@@ -44,14 +44,16 @@ public class GameplayTests
     {
         var user = NewPlayer(Unique("ria"));
         var bob = new Opponent(Unique("bob"));
-        var match = ServerMatch(user, bob.user, secondLayout: Layout(0, 1));
+        var match = ServerMatch(user, bob.user, secondLayout: Layout(1, 6));
         var gm = Play(user, match, (TYPE.ROCK, 0), (TYPE.PAPER, 1));
         Assert.Equal(user.username, Scenes.Text(Scenes.Field<StatBox>(gm, "PlayerStats"), "nameLabel"));
         Assert.Equal(bob.user.username, Scenes.Text(Scenes.Field<StatBox>(gm, "OpponentStats"), "nameLabel"));
         Assert.Equal("ROUND 1", Scenes.Text(gm, "RoundText"));
         Assert.Equal(3, Scenes.Stars(Scenes.Field<StarArc>(gm, "opponentStarArc")));
         Assert.Matches(@"^0[12]:\d\d$", Scenes.Text(gm, "countdownClock"));
-        Assert.Equal(2, Scenes.Field<CardGrid>(gm, "opponentGrid").CardList.Count);
+        var opponentCards = Scenes.Field<CardGrid>(gm, "opponentGrid").CardList;
+        Assert.Equal(2, opponentCards.Count);
+        var slotCard = opponentCards.Single(c => c.data.position == 1);
 
         var card = Scenes.Field<CardGrid>(gm, "playerGrid").CardList[0];
         PlayCard(gm, card);
@@ -63,6 +65,7 @@ public class GameplayTests
         int bobCard = bob.user.cards["SCISSOR"][0];
         bob.Emit("move", match.id, ("card_number", bobCard), ("card_position", 1));
         RunUntil(() => Message(gm) == Lang.Say("YOU WIN"), 5, "round result");
+        Assert.Same(slotCard, gm.opponentCard);
         Assert.Equal(TYPE.SCISSORS, gm.opponentCard.data.type);
         Assert.Equal(bobCard, gm.opponentCard.data.id);
         Assert.Equal(4, Scenes.Stars(Scenes.Field<StarArc>(gm, "playerStarArc")));

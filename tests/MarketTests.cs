@@ -100,6 +100,20 @@ public class MarketTests
         var user = NewPlayer(Unique("max"));
         var mint = SignInAt<MintController>(user, "Mint", (c, root) => Scenes.Wire(c, "cardSelector", Scenes.Selector(root)));
         var selector = Scenes.Field<CardSelector>(mint, "cardSelector");
+        RunFor(0.6);
+        Assert.DoesNotContain(Lang.Say("purchase_pending"), Scenes.Text(mint, "info"));
+
+        var balances = (System.Collections.Generic.Dictionary<string, System.Numerics.BigInteger>)typeof(EthNode)
+            .GetField("balances", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+        lock (GameServer.Lock) balances[user.publickey.ToLowerInvariant()] = 0;
+        mint.OnTokenPressed(3);
+        Static.modal.ChooseOption(1);
+        RunUntil(() => Scenes.ModalMessage == Lang.Say("mint_error") || Scenes.ModalHeader == Lang.Say("minted_confirmed_header"), 5, "outcome");
+        RunFor(1.2);
+        Assert.Equal(Lang.Say("mint_error"), Scenes.ModalMessage);
+        Assert.False(Scenes.Field<BlockchainProcess>(Static.modal, "blockchainProcess").gameObject.activeSelf);
+        lock (GameServer.Lock) balances[user.publickey.ToLowerInvariant()] = EthNode.StartingBalance;
+
         int minted = EthNode.Minted[3];
         mint.OnTokenPressed(3);
         Assert.Equal(Lang.Say("BUY TOKEN"), Scenes.ModalHeader);

@@ -24,6 +24,7 @@ public class MenuTests
     public void GameMenuAsksForCardsOpensMatchSelectAndScreensAndSendsDebtorsToCardDebt()
     {
         var user = NewPlayer(Unique("gus"));
+        var match = ServerMatch(user, ServerUser(Unique("ann")), firstLayout: FullLayout, secondLayout: FullLayout);
         var gm = SignInToGameMenu(user);
         gm.NewMatchPressed();
         Assert.Equal(Lang.Say("no_cards_selected_header"), Scenes.ModalHeader);
@@ -44,6 +45,12 @@ public class MenuTests
             open();
             RunUntil(() => ActiveScene == scene);
         }
+        SceneManager.LoadScene("GameMenu");
+        RunUntil(() => ActiveScene == "GameMenu");
+        RunFor(0.1);
+        Static.nextMatch = Static.MatchHistory.Single(m => m.id == match.id);
+        Roshambo.Networking.ServerManager.gameMenuController.StartMatch();
+        RunUntil(() => ActiveScene == "Gameplay" && Static.currentMatch.id == match.id);
 
         lock (GameServer.Lock) user.cardDebt = 2;
         SceneManager.LoadScene("GameMenu");
@@ -88,6 +95,13 @@ public class MenuTests
         Assert.Equal("* " + match.id.Substring(0, 5) + "... vs." + bob.username, dropdown.options[1].text);
         Assert.Equal(RSBE.TYPE.PAPER, Static.playerData.CardSelectionsByMatchID[match.id].cards[4].type);
 
+        SceneManager.LoadScene("CardSelect");
+        RunUntil(() => ActiveScene == "CardSelect" && cs.isActiveAndEnabled);
+        RunFor(0.1);
+        grid = Scenes.Field<CardGrid>(cs, "SelectionGrid");
+        Assert.Equal(1, Scenes.Field<TMP_Dropdown>(cs, "matchSelector").value);
+        Assert.Equal(Lang.Say("Enter Match"), Scenes.Text(cs, "startMatchLabel"));
+        Assert.Equal(RSBE.TYPE.PAPER, Assert.Single(grid.CardList).data.type);
         cs.StartMatchPressed();
         RunUntil(() => ActiveScene == "Gameplay");
         Assert.Equal("[false,false,false,false,true,false,false,false,false]", match.layouts[0]);

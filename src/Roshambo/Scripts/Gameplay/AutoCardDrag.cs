@@ -21,14 +21,13 @@ namespace Roshambo.Scripts.Gameplay
 
         public Card dragCardToTarget(int position)
         {
-            // A position beyond the grid gets a placeholder card instead, so the animation still
-            // plays.
-            if (position >= grid.CardList.Count)
+            // A slot with no card gets a placeholder card instead, so the animation still plays.
+            var targetCard = grid.CardList.Find(c => c.data.position == position);
+            if (targetCard == null)
             {
                 Debug.LogWarning(string.Format("cannot drag card from pos: {0}", position));
                 return dragSimulateCard(position);
             }
-            var targetCard = grid.CardList[position];
             targetCard.SetSortingLayer("Card Grid");
             StartCoroutine(dragRoutine(targetCard));
             return targetCard;
@@ -36,7 +35,7 @@ namespace Roshambo.Scripts.Gameplay
         
         public void placeCardOnTarget(int position)
         {
-            var targetCard = grid.CardList[position];
+            var targetCard = grid.CardList.Find(c => c.data.position == position);
             targetCard.SetSortingLayer("Card Grid");
             targetCard.transform.position = target.transform.position;
         }
