@@ -20,10 +20,11 @@ public class AccountTests
         Assert.True(quickLogin.activeSelf);
 
         menu.controller.DeleteUserPressed();
-        Static.modal.ChooseOption(2);
+        Scenes.Choose(2);
         RunUntil(() => Scenes.ModalHeader == "Keys Will Be Replaced");
-        Static.modal.ChooseOption(2);
+        Scenes.Choose(2);
         RunUntil(() => !quickLogin.activeSelf);
+        Assert.False(Scenes.ModalOpen);
         Restart();
         Storage.Init();
         Storage.LoadUserData();
@@ -34,7 +35,7 @@ public class AccountTests
         Assert.False(Scenes.Field<GameObject>(menu.controller, "QuickLoginButton").activeSelf);
         menu.controller.OpenLogin();
         RunUntil(() => Scenes.ModalHeader == Lang.Say("no_private_key_on_device_header"));
-        Static.modal.ChooseOption(2);
+        Scenes.Choose(2);
         RunUntil(() => Scenes.ModalHeader == Lang.Say("REGISTRATION"));
     }
 
@@ -50,7 +51,7 @@ public class AccountTests
     static void OpenRegisterForm(Scenes.MainMenu menu)
     {
         menu.controller.OpenRegistration(false);
-        Static.modal.ChooseOption(2);
+        Scenes.Choose(2);
         RunUntil(() => menu.registerMenu.gameObject.activeSelf);
         RunFor(0.05);
     }
@@ -98,7 +99,7 @@ public class AccountTests
         var menu = Scenes.StartAtMainMenu();
         menu.controller.OpenLogin();
         RunUntil(() => Scenes.ModalOpen);
-        Static.modal.ChooseOption(1);
+        Scenes.Choose(1);
         RunUntil(() => menu.cryptoMenu.gameObject.activeSelf);
 
         Scenes.Type(menu.crypto, "privateKey", "0x12zz");
@@ -131,8 +132,9 @@ public class AccountTests
         Scenes.Type(menu.login, "password", "secret" + user.username);
         menu.login.LoginPressed();
         RunUntil(() => Scenes.ModalHeader == Lang.Say("Save Password"));
-        Static.modal.ChooseOption(1);
+        Scenes.Choose(1);
         RunUntil(() => ActiveScene == "GameMenu" && Static.playerData != null, 10, "GameMenu");
+        Assert.False(Scenes.ModalOpen);
         Assert.True(Storage.SavePW);
         Assert.Equal(user.stars, Static.playerData.stars);
         Assert.Equal(9, Static.playerData.stock.Values.Sum(list => list.Count));
@@ -169,7 +171,7 @@ public class AccountTests
         Scenes.Type(menu.login, "email", user.email.ToUpper());
         menu.login.ResetPressed();
         RunUntil(() => Scenes.ModalHeader == Lang.Say("reset_header"));
-        Static.modal.ChooseOption(2);
+        Scenes.Choose(2);
         RunUntil(() => Scenes.ModalMessage == Lang.Say("reset_confirmation"));
         string code;
         lock (GameServer.Lock) code = GameServer.ResetCodes[user.email];

@@ -102,12 +102,15 @@ public class MarketTests
         var selector = Scenes.Field<CardSelector>(mint, "cardSelector");
         RunFor(0.6);
         Assert.DoesNotContain(Lang.Say("purchase_pending"), Scenes.Text(mint, "info"));
+        mint.OnTokenPressed(3);
+        Scenes.Choose(2);
+        Assert.False(Scenes.ModalOpen);
 
         var balances = (System.Collections.Generic.Dictionary<string, System.Numerics.BigInteger>)typeof(EthNode)
             .GetField("balances", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
         lock (GameServer.Lock) balances[user.publickey.ToLowerInvariant()] = 0;
         mint.OnTokenPressed(3);
-        Static.modal.ChooseOption(1);
+        Scenes.Choose(1);
         RunUntil(() => Scenes.ModalMessage == Lang.Say("mint_error") || Scenes.ModalHeader == Lang.Say("minted_confirmed_header"), 5, "outcome");
         RunFor(1.2);
         Assert.Equal(Lang.Say("mint_error"), Scenes.ModalMessage);
@@ -117,7 +120,7 @@ public class MarketTests
         int minted = EthNode.Minted[3];
         mint.OnTokenPressed(3);
         Assert.Equal(Lang.Say("BUY TOKEN"), Scenes.ModalHeader);
-        Static.modal.ChooseOption(1);
+        Scenes.Choose(1);
         RunUntil(() => Scenes.ModalHeader == Lang.Say("minted_confirmed_header"), 5, "minted");
         Assert.Equal(4, user.cards["SCISSOR"].Count);
         Assert.Equal(minted + 1, EthNode.Minted[3]);
@@ -170,13 +173,14 @@ public class MarketTests
         Assert.Contains("ROCK id: ", Scenes.Text(debt, "cardList"));
         Drop(RSBE.TYPE.PAPER);
         Assert.Equal(Lang.Say("ConfirmSettle_Header"), Scenes.ModalHeader);
-        Static.modal.ChooseOption(1);
+        Scenes.Choose(1);
+        Assert.False(Scenes.ModalOpen);
         RunUntil(() => Static.playerData.stock[RSBE.TYPE.ROCK].Count == 3 && Static.playerData.stock[RSBE.TYPE.PAPER].Count == 3);
 
         int rock = Static.playerData.stock[RSBE.TYPE.ROCK][0].id, paper = Static.playerData.stock[RSBE.TYPE.PAPER][0].id;
         Drop(RSBE.TYPE.ROCK);
         Drop(RSBE.TYPE.PAPER);
-        Static.modal.ChooseOption(2);
+        Scenes.Choose(2);
         RunUntil(() => ActiveScene == "GameMenu", 10, "debt settled");
         Assert.Equal(0, user.cardDebt);
         Assert.DoesNotContain(rock, user.cards["ROCK"]);

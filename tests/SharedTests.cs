@@ -28,7 +28,8 @@ public class SharedTests
         var option = new Option("One", "Two");
         Static.routines.StartCoroutine(modal.OptionResponse("Pick", "Which?", option, () => picked = 1, () => picked = 2));
         Assert.Equal("Two", Scenes.Text(modal, "option2Text"));
-        Scenes.Field<Button>(modal, "optionButton2").onClick.Invoke();
+        Scenes.Choose(2);
+        Assert.False(modal.gameObject.activeSelf);
         RunUntil(() => picked == 2);
 
         modal.ShowMenu();
@@ -43,10 +44,9 @@ public class SharedTests
         Assert.False(process.gameObject.activeSelf);
 
         var error = Scenes.Field<TextMeshProUGUI>(modal, "errorMessage");
-        modal.gameObject.SetActive(true);
         Main.Error("Broken");
         Assert.Equal("Broken", error.text);
-        Assert.True(error.gameObject.activeSelf);
+        Assert.True(error.gameObject.activeInHierarchy);
         RunFor(4);
         Assert.True(error.gameObject.activeSelf);
         RunUntil(() => !error.gameObject.activeSelf, 3);
