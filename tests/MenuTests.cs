@@ -84,7 +84,19 @@ public class MenuTests
         Assert.Equal(RSBE.TYPE.ROCK, Static.playerData.nextCardSelection.cards[4].type);
         Assert.Equal("2", Scenes.Text(selector, "RockCount"));
         Assert.Single(grid.CardList);
+        cs.StartMatchPressed();
+        RunUntil(() => ActiveScene.Equals("GameMenu", StringComparison.OrdinalIgnoreCase));
+        RunFor(0.1);
+        var menu = Roshambo.Networking.ServerManager.gameMenuController;
+        Assert.True(Scenes.Field<Menu>(menu, "MatchSelect").gameObject.activeSelf);
+        Assert.False(Scenes.Field<Menu>(menu, "GameMode").gameObject.activeSelf);
 
+        SceneManager.LoadScene("CardSelect");
+        RunUntil(() => ActiveScene == "CardSelect" && cs.isActiveAndEnabled);
+        RunFor(0.1);
+        selector = Scenes.Field<CardSelector>(cs, "cardSelector");
+        grid = Scenes.Field<CardGrid>(cs, "SelectionGrid");
+        grid.dropZones[4].SendMessage("OnMouseEnter");
         var dropdown = Scenes.Field<TMP_Dropdown>(cs, "matchSelector");
         Assert.Equal(new[] { "Next Match", match.id.Substring(0, 5) + "... vs." + bob.username }, dropdown.options.Select(o => o.text));
         dropdown.value = 1;
