@@ -16,6 +16,7 @@ using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -73,13 +74,14 @@ namespace ServerStandIn
         static readonly List<Connection> connections = new List<Connection>();
         static readonly Random random = new Random();
         static int nextCardId = 1;
+        static WebApplication app;
 
         /// <summary>Setting GAME_SERVER_PORT, default 8080.</summary>
         public static void Main()
         {
             var url = Start(int.Parse(Environment.GetEnvironmentVariable("GAME_SERVER_PORT") ?? "8080"));
             Console.WriteLine("Server stand-in on " + url);
-            Thread.Sleep(Timeout.Infinite);
+            app.WaitForShutdown();
         }
 
         /// <summary>Starts on 127.0.0.1 (port 0: a free one) and returns the base URL.</summary>
@@ -88,7 +90,7 @@ namespace ServerStandIn
             var builder = WebApplication.CreateSlimBuilder();
             builder.Logging.ClearProviders();
             builder.WebHost.ConfigureKestrel(options => options.Listen(IPAddress.Loopback, port));
-            var app = builder.Build();
+            app = builder.Build();
             app.UseWebSockets();
             MapRest(app);
             app.MapPost("/eth", EthNode.Handle);
