@@ -37,6 +37,13 @@ public class GameplayTests
         card.SendMessage("OnMouseUp");
     }
 
+    /// <summary>The opponent's card has flown to the opponent's play spot and is placed.</summary>
+    static void AssertOpponentCardPlaced(GameplayManager gm)
+    {
+        RunUntil(() => gm.opponentCard != null && gm.opponentCard.placed, 5, "opponent's card placed");
+        Assert.True((gm.opponentCard.transform.position - Scenes.Field<GameObject>(gm, "opponentPlace").transform.position).magnitude <= 0.1f);
+    }
+
     static string Message(GameplayManager gm) => Scenes.Field<GameMessage>(gm, "gameMessage").GetComponent<TextMeshProUGUI>().text;
 
     [Fact]
@@ -64,6 +71,7 @@ public class GameplayTests
 
         int bobCard = bob.user.cards["SCISSOR"][0];
         bob.Emit("move", match.id, ("card_number", bobCard), ("card_position", 1));
+        AssertOpponentCardPlaced(gm);
         RunUntil(() => Message(gm) == Lang.Say("YOU WIN"), 5, "round result");
         Assert.Same(slotCard, gm.opponentCard);
         Assert.Equal(TYPE.SCISSORS, gm.opponentCard.data.type);
@@ -138,8 +146,10 @@ public class GameplayTests
         match.pending[1] = new Move { card = bob.cards["PAPER"][0], position = 3, type = "PAPER" };
         Storage.saveLastMove(match.id, TYPE.ROCK, rock);
         PlayerPrefs.Save();
-        var gm = Play(user, match, (TYPE.SCISSORS, 1));
+        var gm = Play(user, match, (TYPE.SCISSORS, 2));
         RunUntil(() => gm.opponentCard != null && gm.playerCard != null, 5, "moves restored");
+        AssertOpponentCardPlaced(gm);
+        Assert.Equal(new[] { Layout(1), Layout(3, 5) }, match.layouts);
         Assert.Equal(TYPE.ROCK, gm.playerCard.data.type);
         Assert.True(gm.player.hasPlaced);
         Assert.True(gm.opponent.hasPlaced);

@@ -46,7 +46,8 @@ namespace ServerStandIn
                 case "start_match":
                 case "enter_match":
                     if (match == null || match.RoleOf(user.username) < 0) break;
-                    match.layouts[match.RoleOf(user.username)] = (string)data["card_pos_array"];
+                    if (match.layouts[match.RoleOf(user.username)] == "")
+                        match.layouts[match.RoleOf(user.username)] = (string)data["card_pos_array"];
                     SendToPlayers(match, name + "_response", new { gameid = match.id, username = user.username });
                     break;
                 case "move":
