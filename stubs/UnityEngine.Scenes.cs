@@ -1,6 +1,6 @@
 // Stand-in for the game engine's scene manager, events and UI widgets (UnityEngine.SceneManagement,
 // Events, EventSystems, Serialization, UI and TextMesh Pro): scenes by name, loads processed at
-// the end of a frame, and plain holders for texts, fields, buttons and dropdowns.
+// the start of the next frame, and plain holders for texts, fields, buttons and dropdowns.
 using System;
 using System.Collections.Generic;
 using System.Linq;
