@@ -20,6 +20,14 @@ public class MenuTests
         return gm;
     }
 
+    /// <summary>Loads the scene and lets its objects start.</summary>
+    static void Open(string scene)
+    {
+        SceneManager.LoadScene(scene);
+        RunUntil(() => ActiveScene == scene);
+        RunFor(0.1);
+    }
+
     [Fact]
     public void GameMenuAsksForCardsOpensMatchSelectAndScreensAndSendsDebtorsToCardDebt()
     {
@@ -30,9 +38,7 @@ public class MenuTests
         Assert.Equal(Lang.Say("no_cards_selected_header"), Scenes.ModalHeader);
         RunUntil(() => ActiveScene == "CardSelect");
 
-        SceneManager.LoadScene("GameMenu");
-        RunUntil(() => ActiveScene == "GameMenu");
-        RunFor(0.1);
+        Open("GameMenu");
         gm = Roshambo.Networking.ServerManager.gameMenuController;
         Static.playerData.AutoSelectCard(RSBE.TYPE.ROCK, 0, Static.playerData.nextCardSelection);
         gm.NewMatchPressed();
@@ -45,9 +51,7 @@ public class MenuTests
             open();
             RunUntil(() => ActiveScene == scene);
         }
-        SceneManager.LoadScene("GameMenu");
-        RunUntil(() => ActiveScene == "GameMenu");
-        RunFor(0.1);
+        Open("GameMenu");
         Static.nextMatch = Static.MatchHistory.Single(m => m.id == match.id);
         Roshambo.Networking.ServerManager.gameMenuController.StartMatch();
         RunUntil(() => ActiveScene == "Gameplay" && Static.currentMatch.id == match.id);
@@ -68,9 +72,7 @@ public class MenuTests
         CardSelectController cs = null;
         OnLoad["CardSelect"] = () => cs = Scenes.BuildCardSelect();
         SignInToGameMenu(user);
-        SceneManager.LoadScene("CardSelect");
-        RunUntil(() => ActiveScene == "CardSelect");
-        RunFor(0.1);
+        Open("CardSelect");
 
         var selector = Scenes.Field<CardSelector>(cs, "cardSelector");
         var grid = Scenes.Field<CardGrid>(cs, "SelectionGrid");
@@ -91,9 +93,7 @@ public class MenuTests
         Assert.True(Scenes.Field<Menu>(menu, "MatchSelect").gameObject.activeSelf);
         Assert.False(Scenes.Field<Menu>(menu, "GameMode").gameObject.activeSelf);
 
-        SceneManager.LoadScene("CardSelect");
-        RunUntil(() => ActiveScene == "CardSelect" && cs.isActiveAndEnabled);
-        RunFor(0.1);
+        Open("CardSelect");
         selector = Scenes.Field<CardSelector>(cs, "cardSelector");
         grid = Scenes.Field<CardGrid>(cs, "SelectionGrid");
         grid.dropZones[4].SendMessage("OnMouseEnter");
@@ -107,9 +107,7 @@ public class MenuTests
         Assert.Equal("* " + match.id.Substring(0, 5) + "... vs." + bob.username, dropdown.options[1].text);
         Assert.Equal(RSBE.TYPE.PAPER, Static.playerData.CardSelectionsByMatchID[match.id].cards[4].type);
 
-        SceneManager.LoadScene("CardSelect");
-        RunUntil(() => ActiveScene == "CardSelect" && cs.isActiveAndEnabled);
-        RunFor(0.1);
+        Open("CardSelect");
         grid = Scenes.Field<CardGrid>(cs, "SelectionGrid");
         Assert.Equal(1, Scenes.Field<TMP_Dropdown>(cs, "matchSelector").value);
         Assert.Equal(Lang.Say("Enter Match"), Scenes.Text(cs, "startMatchLabel"));
