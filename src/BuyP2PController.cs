@@ -74,7 +74,7 @@ public class BuyP2PController : MonoBehaviour
     /// </summary>
     IEnumerator RequestAllItems()
     {
-        var req = UnityWebRequest.Get(API.MARKET_ALL_ITMES);
+        using var req = UnityWebRequest.Get(API.MARKET_ALL_ITMES);
         yield return req.SendWebRequest();
 
         // On failure the old listings stay on screen.

@@ -170,7 +170,7 @@ public class CardDebtController : MonoBehaviour
             yield return new WaitForSeconds(delay);
         }
 
-        if (timeout <= 0)
+        if (Static.playerData.cardDebt > 0)
         {
             Debug.LogError("Debt Settlement timedout - something went wrong");
             SceneManager.LoadScene("CardDebtManager");

@@ -41,15 +41,14 @@ public class CardSelection {
             matchID = id;
         }
     /// <summary>
-    /// The id is recorded and the position set before the occupancy check, so a rejected card still
-    /// lands in SelectedCards with its position changed.
+    /// A card refused for an occupied slot is left as it was and not recorded in SelectedCards.
     /// </summary>
     public bool AddCard(CardData card, int position) {
-        SelectedCards.Add(card.id);
-        card.position = position;
         if (cards[position] != null) {
             return false;
         }
+        SelectedCards.Add(card.id);
+        card.position = position;
         cards[position] = card;
         card.Select(position);
         Count++;
@@ -100,6 +99,7 @@ public class CardSelection {
                 // -30.
                 CardData card = new CardData((ix+1)*-10, TYPE.NONE, "placeholder");
                 PlaceholderSelection.AddCard(card, ix);
+                SelectedCards.Remove(card.id);
             }
 
         }

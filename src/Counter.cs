@@ -14,8 +14,8 @@ public class Counter : MonoBehaviour {
     [SerializeField]
     Text scissorCount;
 
-    // Use this for initialization
-    void Start () {
+    // Restarts the refresh each time the object is shown again
+    void OnEnable () {
         StartCoroutine(refreshTotals());
     }
 	

@@ -21,8 +21,8 @@ public class GameMessage : MonoBehaviour {
 
     public void ShowMessage(string msg)
     {
-        // A new message starts its own fade routine even if one is already showing, so overlapping
-        // calls can interleave triggers.
+        // A message that comes while another is showing waits its turn in the queue.
+        if (isShowingMessage) { messageQueue.Enqueue(msg); return; }
         displayMessage(msg);
     }
 
@@ -50,6 +50,7 @@ public class GameMessage : MonoBehaviour {
         anim.SetTrigger("FadeOut");
         while (UTools.AnimatorIsPlaying(anim)) { yield return null; }
         isShowingMessage = false;
+        if (messageQueue.Count > 0) displayMessage(messageQueue.Dequeue());
         yield return null;
     }
 }

@@ -104,7 +104,7 @@ public class KeyOutputManager : MonoBehaviour
 
         WWWForm dataForm = new JSONObject(data);
 
-        var req = UnityWebRequest.Post(API.SIGNIN, dataForm);
+        using var req = UnityWebRequest.Post(API.SIGNIN, dataForm);
 
         // Password field is wiped before the request is sent, so it is not left on screen during
         // the wait.

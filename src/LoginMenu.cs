@@ -78,7 +78,7 @@ public class LoginMenu : MonoBehaviour
             { "password", Hasher.Hash(password.text) }
         };
 
-        UnityWebRequest req = UnityWebRequest.Post(API.SIGNIN,new JSONObject(data));
+        using UnityWebRequest req = UnityWebRequest.Post(API.SIGNIN,new JSONObject(data));
         yield return req.SendWebRequest();
         if (req.isHttpError || req.isNetworkError)
         {

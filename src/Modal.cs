@@ -56,6 +56,7 @@ public class Modal : MonoBehaviour
     TextMeshProUGUI errorMessage;
 
     public bool open;
+    int errorsShown;
 
     /// <summary>
     /// Holds the current choice; ShowOption replaces it with the caller's Option.
@@ -179,10 +180,11 @@ public class Modal : MonoBehaviour
     {
         errorMessage.text = message;
         errorMessage.gameObject.SetActive(true);
-        // Any error shown again within 5 seconds can be hidden early by the earlier timer.
+        // Only the timer of the latest error hides it.
+        int shown = ++errorsShown;
         Routines.waitAndDo(5, () =>
         {
-            errorMessage.gameObject.SetActive(false);
+            if (shown == errorsShown) errorMessage.gameObject.SetActive(false);
         });
     }
 
@@ -244,7 +246,7 @@ public class Modal : MonoBehaviour
     }
 
     /// <summary>
-    /// closeAction is not cleared, so it runs again on every later Close until replaced.
+    /// closeAction is cleared before it runs, so it runs once.
     /// </summary>
     public void Close()
     {
@@ -252,7 +254,9 @@ public class Modal : MonoBehaviour
         Hide();
         if (closeAction != null)
         {
-            closeAction();
+            Action action = closeAction;
+            closeAction = null;
+            action();
         }
 
     }

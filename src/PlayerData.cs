@@ -87,11 +87,11 @@ public class PlayerData {
     }
 
     /// <summary>
-    /// On empty stock this returns NoCard, whose TYPE.NONE has no stock list.
+    /// On empty stock this returns NoCard and removes nothing.
     /// </summary>
     public CardData RemoveFirstCard(TYPE type) {
         CardData card = getFirstCard(type);
-        RemoveCard(card);
+        if (!card.isNoCard) RemoveCard(card);
         return card;
     }
     private CardData getFirstCard(TYPE type) {

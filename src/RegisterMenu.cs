@@ -148,9 +148,8 @@ public class RegisterMenu : MonoBehaviour
         if (walletCreation.IsAlive) {
             resetWalletCreation();
         }
-        // A wallet is created only when the address is the empty string; a null address skips
-        // creation.
-        if (Static.walletAddress == "")
+        // A wallet is created when there is no address, empty or null.
+        if (string.IsNullOrEmpty(Static.walletAddress))
         {
             walletCreation.Start();
             ShowValidationMessage(Lang.Say("creating_wallet"));
@@ -171,7 +170,7 @@ public class RegisterMenu : MonoBehaviour
         data["password"] = Hasher.Hash(password.text);
 
         WWWForm dataForm = new JSONObject(data);
-        var req = UnityWebRequest.Post(API.CREATE_USER,dataForm);
+        using var req = UnityWebRequest.Post(API.CREATE_USER,dataForm);
 
         yield return req.SendWebRequest();
 
@@ -202,7 +201,7 @@ public class RegisterMenu : MonoBehaviour
                 // without a second form.
                 StartCoroutine(Login(data));
             }
-            else if (response["status"] == 400)
+            else
             {
                 ShowValidationMessage(response["response"]["message"]);
                 spinner.Stop();
@@ -224,7 +223,7 @@ public class RegisterMenu : MonoBehaviour
 
         WWWForm dataForm = new JSONObject(data);
 
-        var req = UnityWebRequest.Post(API.SIGNIN, dataForm);
+        using var req = UnityWebRequest.Post(API.SIGNIN, dataForm);
 
         yield return req.SendWebRequest();
         var response = SimpleJSON.JSON.Parse(req.downloadHandler.text);

@@ -34,7 +34,7 @@ namespace UnityEngine.Networking
         public static UnityWebRequest GetTexture(string uri) => new UnityWebRequest(uri, HttpMethod.Get) { downloadHandler = new DownloadHandlerTexture() };
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         static readonly HttpClient client = new HttpClient();
         readonly string url;
@@ -62,6 +62,8 @@ namespace UnityEngine.Networking
         public static UnityWebRequest Post(string uri, Dictionary<string, string> formFields) => Post(uri, (IEnumerable<KeyValuePair<string, string>>)formFields);
         static UnityWebRequest Post(string uri, IEnumerable<KeyValuePair<string, string>> fields) =>
             new UnityWebRequest(uri, HttpMethod.Post) { downloadHandler = new DownloadHandlerBuffer(), content = new FormUrlEncodedContent(fields) };
+
+        public void Dispose() => content?.Dispose();
 
         public void SetRequestHeader(string name, string value) => headers.Add(new KeyValuePair<string, string>(name, value));
 

@@ -77,9 +77,11 @@ public class AccountTests
         Fill(name, name + "@example.com", "abc", ""); Assert.Equal(Lang.Say("password_length_error"), Message());
         Fill(name, name + "@example.com", "secret1", "secret2"); Assert.Equal(Lang.Say("password_mismatch"), Message());
 
+        Static.walletAddress = null;
         Fill(name, name + "@example.com", "secret1", "secret1");
         RunUntil(() => ActiveScene == "GameMenu" && Static.playerData != null, 15, "GameMenu");
         var user = GameServer.Users.Single(u => u.username == name);
+        Assert.StartsWith("0x", user.publickey);
         Assert.Equal(Static.walletAddress, user.publickey);
         Assert.Equal(Hasher.Hash("secret1"), user.passwordHash);
         Assert.Equal(GameServer.StartingCardsPerType, Static.playerData.stock[RSBE.TYPE.PAPER].Count);

@@ -16,12 +16,12 @@ public class SharedTests
     {
         StartGame();
         var modal = Static.modal;
-        bool closed = false;
-        modal.ShowMessage("Head", "Body", "Fine", () => closed = true);
+        int closed = 0;
+        modal.ShowMessage("Head", "Body", "Fine", () => closed++);
         Assert.True(modal.gameObject.activeSelf);
         Assert.Equal("Fine", Scenes.Field<Button>(modal, "okay").transform.Find("text").GetComponent<TextMeshProUGUI>().text);
         Scenes.Field<Button>(modal, "okay").onClick.Invoke();
-        Assert.True(closed);
+        Assert.Equal(1, closed);
         Assert.False(modal.gameObject.activeSelf);
 
         int picked = 0;
@@ -35,6 +35,7 @@ public class SharedTests
         modal.ShowMenu();
         Assert.True(Scenes.Field<GameObject>(modal, "Menu").activeSelf);
         modal.Close();
+        Assert.Equal(1, closed);
 
         var process = Scenes.Field<BlockchainProcess>(modal, "blockchainProcess");
         modal.ShowBlockchainProcess("Working");
