@@ -27,6 +27,9 @@ public class GameFixture
     {
         if (started) return;
         started = true;
+        // A device away from UTC: times from the server must be read as UTC.
+        Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+        TimeZoneInfo.ClearCachedData();
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
         Environment.SetEnvironmentVariable("GAME_SERVER_URL", GameServer.Start(0));
         GameHost.Configure();
@@ -50,6 +53,7 @@ public class GameFixture
         CardSelection.SelectedCards.Clear();
         typeof(CardSelectController).GetField("currentIndex", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0);
         typeof(ServerManager).GetField("connected", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+        typeof(Roshambo.Blockchain.CardFunctions).GetField("routinesRunning", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0);
     }
 
     /// <summary>A device with nothing stored, and no scene built but the host's.</summary>

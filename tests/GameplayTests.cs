@@ -62,6 +62,10 @@ public class GameplayTests
         Assert.Equal(2, opponentCards.Count);
         var slotCard = opponentCards.Single(c => c.data.position == 1);
 
+        var flipped = Scenes.Field<CardGrid>(gm, "playerGrid").CardList[1];
+        flipped.AnimatedFlip();
+        RunUntil(() => Scenes.Field<GameObject>(flipped, "cardBack").activeSelf && flipped.transform.localScale.x == 1, 3, "card flipped");
+
         var card = Scenes.Field<CardGrid>(gm, "playerGrid").CardList[0];
         PlayCard(gm, card);
         RunUntil(() => Static.BurnLists.ContainsKey(match.id), 5, "own move confirmed");
@@ -172,6 +176,17 @@ public class GameplayTests
         bool? reported = null;
         CardFunctions.BurnCardsForMatch("no-such-match", ok => reported = ok);
         Assert.False(reported);
+
+        int slow = user.cards["ROCK"][1];
+        Static.BurnLists["slow"] = new() { slow };
+        var log = Logged(() =>
+        {
+            CardFunctions.BurnCardsForMatch("slow", ok => reported = ok);
+            lock (GameServer.Lock) RunFor(2.5);
+            RunUntil(() => reported == true, 5, "slow burn");
+        });
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(log, $"Burn attempt on {slow} "));
+        Assert.DoesNotContain(slow, user.cards["ROCK"]);
         Restart();
         Storage.Init();
         Storage.LoadUserData();

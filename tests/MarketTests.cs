@@ -34,11 +34,27 @@ public class MarketTests
         EthNode.Minted[3] = 9000;
         StartGame();
         var counter = Scenes.Build<Counter>("Counter");
-        RunUntil(() => CardFunctions.getTotalSupply(RSBE.TYPE.PAPER) == 500 && CardFunctions.getTotalSupply(RSBE.TYPE.ROCK) == 9750, 5, "supply");
+        RunUntil(() => CardFunctions.getTotalSupply(RSBE.TYPE.PAPER) == 500 && CardFunctions.getTotalSupply(RSBE.TYPE.ROCK) == 9750
+            && CardFunctions.getTotalSupply(RSBE.TYPE.SCISSORS) == 1000, 5, "supply");
         counter.UpdateCounter();
         Assert.Equal("9k", Text(counter, "rockCount"));
         Assert.Equal("500", Text(counter, "paperCount"));
         Assert.Equal("1000", Text(counter, "scissorCount"));
+
+        counter.gameObject.SetActive(false);
+        EthNode.Minted[1] = 9800;
+        CardFunctions.UpdateSupply();
+        RunUntil(() => CardFunctions.getTotalSupply(RSBE.TYPE.ROCK) == 200, 5, "new supply");
+        counter.gameObject.SetActive(true);
+        Assert.Equal("200", Text(counter, "rockCount"));
+
+        var url = typeof(CardFunctions).GetField("_url", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+        var node = url.GetValue(null);
+        url.SetValue(null, "http://127.0.0.1:1");
+        var update = CardFunctions.UpdateSupply(RSBE.TYPE.ROCK);
+        RunUntil(() => !update.MoveNext(), 5, "failed supply query given up");
+        url.SetValue(null, node);
+        Assert.Equal(200, CardFunctions.getTotalSupply(RSBE.TYPE.ROCK));
     }
 
     [Fact]
@@ -185,6 +201,8 @@ public class MarketTests
         Assert.Equal(0, user.cardDebt);
         Assert.DoesNotContain(rock, user.cards["ROCK"]);
         Assert.DoesNotContain(paper, user.cards["PAPER"]);
+        Static.playerData.stock[RSBE.TYPE.ROCK].Clear();
+        Assert.True(Static.playerData.RemoveFirstCard(RSBE.TYPE.ROCK).isNoCard);
     }
 
     [Fact]

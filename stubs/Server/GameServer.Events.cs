@@ -30,7 +30,7 @@ namespace ServerStandIn
             switch (name)
             {
                 case "server_time":
-                    Send(c, "server_time_response", new { date = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fff") });
+                    Send(c, "server_time_response", new { date = DateTime.UtcNow.ToString("o") });
                     break;
                 case "logoff":
                     user.tokens.Remove(c.token);

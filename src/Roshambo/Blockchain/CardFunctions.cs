@@ -55,18 +55,18 @@ public class CardFunctions : MonoBehaviour
             function,
             cardContract
         );
-        var result = queryRequest.Result.ReturnValue1;
+        var result = queryRequest.Result?.ReturnValue1;
         int finalResult;
         try
         {
-            // The explicit BigInteger-to-int cast throws when the value does not fit in an int,
-            // which lands in the catch below.
+            // The explicit BigInteger-to-int cast throws when the query failed or the value does not
+            // fit in an int, which lands in the catch below.
             finalResult = (int)result;
                 
         }
         catch
         {
-            Debug.LogError($"Failed to get int from: {queryRequest.Result.ReturnValue1} - return value in Each Token Supply");
+            Debug.LogError($"Failed to get int from: {queryRequest.Result?.ReturnValue1} - return value in Each Token Supply");
             // -1 marks failure, so EachSupply keeps its last good value.
             finalResult = -1;
         }
@@ -172,9 +172,8 @@ public class CardFunctions : MonoBehaviour
                 int i = burnList.Count - 1; // we are going to remove from the end of list
                 int tokenID = burnList[i];
                 Debug.Log($"Burn attempt on {burnList[i]} count: {burnList.Count}");
-                // BurnCard returns at once and the callback fires later, so several burns of the
-                // same last token can be in flight before one removes it.
-                BurnCard(tokenID, (bool success) => {
+                // Waits for this burn's outcome, so one burn of a token is in flight at a time.
+                yield return BurnCardRoutine(tokenID, (bool success) => {
                     if(success)
                         burnList.RemoveAt(i);
                 });

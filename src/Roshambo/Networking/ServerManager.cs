@@ -139,7 +139,8 @@ namespace Roshambo.Networking
             socket.On("End_Game_response", delegate(Socket socket, Packet packet, object[] args)
             {
                 Debug.Log(packet.ToString());
-                Static.gameplay.Abort();
+                // A match quit from the match list has no gameplay open to abort.
+                if (Static.gameplay) Static.gameplay.Abort();
             });
 
             socket.On("server_time_response", delegate(Socket socket, Packet packet, object[] args)
@@ -150,7 +151,7 @@ namespace Roshambo.Networking
 
                 // The offset is local UTC minus server time, so ServerTime subtracts it again. For
                 // example, a local clock 3 s ahead gives an offset of +3 s.
-                Static.serverTimeOffset = DateTime.UtcNow - DateTime.Parse(data["date"] as string);
+                Static.serverTimeOffset = DateTime.UtcNow - DateTime.Parse(data["date"] as string, null, System.Globalization.DateTimeStyles.AdjustToUniversal);
                 
                 Debug.Log(String.Format("Server time offset{0}", Static.serverTimeOffset));
 
@@ -478,7 +479,7 @@ namespace Roshambo.Networking
         
         private static IEnumerator refreshUserData(Action callback)
         {
-            var req = UnityWebRequest.Get(API.USER_DATA);
+            using var req = UnityWebRequest.Get(API.USER_DATA);
             yield return req.SendWebRequest();
             if (req.isHttpError || req.isNetworkError)
             {
@@ -522,7 +523,7 @@ namespace Roshambo.Networking
             {
                 {"publickey", Static.walletAddress}
             };
-            var req = UnityWebRequest.Post(API.REPLENSISH, form);
+            using var req = UnityWebRequest.Post(API.REPLENSISH, form);
             req.SetRequestHeader("Authorization", "Bearer " + Static.sessionToken);
             yield return req.SendWebRequest();
 
@@ -559,7 +560,7 @@ namespace Roshambo.Networking
             {
                 {"count", count.ToString()}
             };
-            var req = UnityWebRequest.Post(API.UPDATE_CARD_DEBT, form);
+            using var req = UnityWebRequest.Post(API.UPDATE_CARD_DEBT, form);
             req.SetRequestHeader("Authorization", "Bearer " + Static.sessionToken);
             yield return req.SendWebRequest();
             
@@ -592,7 +593,7 @@ namespace Roshambo.Networking
                 {"email", email}
             };
             
-            var req = UnityWebRequest.Post(API.FORGOT_PASSWORD + email, form);
+            using var req = UnityWebRequest.Post(API.FORGOT_PASSWORD + Uri.EscapeDataString(email), form);
             yield return req.SendWebRequest();
 
             if (req.isHttpError || req.isNetworkError)
@@ -622,7 +623,7 @@ namespace Roshambo.Networking
             };
             // The data goes in headers because this request is a DELETE with no body; the form
             // dictionary is not sent.
-            var req = UnityWebRequest.Delete(API.RESET_PASSWORD);
+            using var req = UnityWebRequest.Delete(API.RESET_PASSWORD);
             req.downloadHandler = new DownloadHandlerBuffer();
             
             req.SetRequestHeader("key", code);
@@ -710,9 +711,9 @@ namespace Roshambo.Networking
 
         public static void LoadPlayer(Dictionary<string, object> data)
         {
-            // The existing PlayerData is reused when present, and only its fields and stock are
-            // refreshed.
-            PlayerData playerData = Static.playerData == null ? new PlayerData(data["username"] as string) : Static.playerData;
+            // The existing PlayerData of the same player is reused, and only its fields and stock
+            // are refreshed.
+            PlayerData playerData = Static.playerData == null || Static.playerData.username != data["username"] as string ? new PlayerData(data["username"] as string) : Static.playerData;
             
             Static.username = data["username"] as string;
             Static.email = data["email"] as string;
@@ -769,7 +770,7 @@ namespace Roshambo.Networking
 
         public static IEnumerator CardsAndStars(Action callback)
         {
-            var req = UnityWebRequest.Get(API.CardsAndStars());
+            using var req = UnityWebRequest.Get(API.CardsAndStars());
 
             yield return req.SendWebRequest();
             
@@ -800,7 +801,7 @@ namespace Roshambo.Networking
                 {"password", Hasher.Hash(password)}
             };
 
-            var req = UnityWebRequest.Post(API.SIGNIN, new JSONObject(loginData));
+            using var req = UnityWebRequest.Post(API.SIGNIN, new JSONObject(loginData));
 
             yield return req.SendWebRequest();
 

@@ -38,10 +38,11 @@ namespace Roshambo.Scripts.Gameplay
         {
             if (activated && !self.hasPlaced)
             {
-                // Once the player has placed a card, the move time may be moved later so the AI
-                // answers soon after. It is never moved earlier.
+                // Once, when the player has placed a card, the move time may be moved later so the
+                // AI answers soon after. It is never moved earlier.
                 if (!playersMovedFlag && gm.player.hasPlaced)
                 {
+                    playersMovedFlag = true;
                     // Unity's integer Random.Range excludes its upper bound.
                     int moveTime = (int)gm.remainingTime - Random.Range(eightRound, quarterRound);
                     makeMoveTime = Mathf.Max(moveTime, makeMoveTime);

@@ -69,7 +69,7 @@ namespace Roshambo.Scripts.Gameplay{
 			while (transform.localScale.x > .01f * scale.x){  // flip to zero on the x axis
 				// Lerping by deltaTime/.1 closes most of the gap in about a tenth of a second; the
 				// loop ends once the width is under 1% of the start.
-				transform.localScale = Vector3.Lerp(transform.localScale, new Vector3(.1f, scale.y, scale.z), Time.deltaTime / .1f);
+				transform.localScale = Vector3.Lerp(transform.localScale, new Vector3(0, scale.y, scale.z), Time.deltaTime / .1f);
 				yield return null;
 			}
 			flip();                                         // switch from facedown to faceup

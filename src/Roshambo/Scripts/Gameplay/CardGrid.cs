@@ -96,7 +96,7 @@ namespace Roshambo.Scripts.Gameplay{
 						c.GetComponent<DragAndDrop>().LongPressAction = () => { ReturnCardToStock(c); };
 				}
 
-					c.SetSortingLayer("CardGrid");
+					c.SetSortingLayer("Card Grid");
 				}
 				idx++;                                          // iterate  
 

@@ -52,6 +52,7 @@ namespace Roshambo.Scripts.Gameplay{
 		private void OnDestroy()								//Destructor function
 		{
 			instance = null;									//Set the value of  instance to null
+			OnDestory();
 		}
 		[SerializeField] private StatBox PlayerStats;
 		[SerializeField] private StatBox OpponentStats;
@@ -241,7 +242,7 @@ namespace Roshambo.Scripts.Gameplay{
 		}
 
 		public void simulateOppenentsLastMove(int position){
-			opponentCard = Static.opponentGrid.GetComponent<AutoCardDrag>().dragSimulateCard(5);
+			opponentCard = Static.opponentGrid.GetComponent<AutoCardDrag>().dragSimulateCard(position);
 			this.opponent.place(opponentCard.data);
 
 		}
