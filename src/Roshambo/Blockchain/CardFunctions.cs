@@ -66,7 +66,7 @@ public class CardFunctions : MonoBehaviour
         }
         catch
         {
-            Debug.LogError($"Failed to get int from: {queryRequest.Result?.ReturnValue1} - return value in Each Token Supply");
+            Debug.LogError($"Failed to get int from: {result} - return value in Each Token Supply");
             // -1 marks failure, so EachSupply keeps its last good value.
             finalResult = -1;
         }
