@@ -119,15 +119,15 @@ public class Storage {
 
         Debug.Log("Save burn lists: " + saveStr);
 
-        ZPlayerPrefs.SetString(BURN_LIST, JsonConvert.SerializeObject(Static.BurnLists));
+        ZPlayerPrefs.SetString(BURN_LIST, saveStr);
         ZPlayerPrefs.Save();
     }
 
     public static void loadBurnCards(){
         // If deserialization yields null, the lists already in memory are kept.
-        Dictionary<string, List<int>> GetDic = JsonConvert.DeserializeObject<Dictionary<string, List<int>>>(ZPlayerPrefs.GetString(BURN_LIST));
-        if (GetDic != null) {
-            Static.BurnLists = GetDic;
+        Dictionary<string, List<int>> burnLists = JsonConvert.DeserializeObject<Dictionary<string, List<int>>>(ZPlayerPrefs.GetString(BURN_LIST));
+        if (burnLists != null) {
+            Static.BurnLists = burnLists;
         }
     }
 }

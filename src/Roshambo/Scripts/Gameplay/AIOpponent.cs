@@ -17,7 +17,7 @@ namespace Roshambo.Scripts.Gameplay
         
         private int quarterRound;
         
-        private int eightRound;
+        private int eighthRound;
 
         private bool activated;
 
@@ -29,7 +29,7 @@ namespace Roshambo.Scripts.Gameplay
             // and 21.
             halfRound = gm.match.roundLength / 2;
             quarterRound = halfRound / 2;
-            eightRound = quarterRound / 2;
+            eighthRound = quarterRound / 2;
             makeMoveTime = halfRound + Random.Range(-quarterRound, quarterRound);
             Debug.Log(string.Format("Make move time {0}", makeMoveTime));
         }
@@ -44,7 +44,7 @@ namespace Roshambo.Scripts.Gameplay
                 {
                     playersMovedFlag = true;
                     // Unity's integer Random.Range excludes its upper bound.
-                    int moveTime = (int)gm.remainingTime - Random.Range(eightRound, quarterRound);
+                    int moveTime = (int)gm.remainingTime - Random.Range(eighthRound, quarterRound);
                     makeMoveTime = Mathf.Max(moveTime, makeMoveTime);
                 }
                 if (gm.remainingTime < makeMoveTime)

@@ -255,13 +255,13 @@ namespace Roshambo.Scripts.Gameplay{
 			// stop updating at game end
 			while (match.status == MATCH_STATUS.ACTIVE)
 			{
-				int remainingDays = printCountdownClock();
+				int remainingSeconds = printCountdownClock();
 				// Ticks five times a second so the shown seconds do not lag.
 				yield return new WaitForSeconds(.2f);
 
 				// When time runs out the round is closed locally, dragging is blocked and the
 				// match is ended after a two second message.
-				if (remainingDays <= 0 && match.status == MATCH_STATUS.ACTIVE)
+				if (remainingSeconds <= 0 && match.status == MATCH_STATUS.ACTIVE)
 				{
 					match.status = MATCH_STATUS.BETWEEN_ROUNDS;
 
@@ -303,11 +303,11 @@ namespace Roshambo.Scripts.Gameplay{
 			}
 
 			// Folds days into hours so a span over 24 hours still shows total hours.
-			int remainingDays = time.Hours + time.Days * 24;
+			int remainingHours = time.Hours + time.Days * 24;
 
-			if (remainingDays > 0)
+			if (remainingHours > 0)
 			{
-				countdownClock.text = String.Format("{0:D2}:{1:D2}:{2:D2}", remainingDays, time.Minutes, time.Seconds);
+				countdownClock.text = String.Format("{0:D2}:{1:D2}:{2:D2}", remainingHours, time.Minutes, time.Seconds);
 			}
 			else if (time.Minutes > 0)
 			{
@@ -318,7 +318,6 @@ namespace Roshambo.Scripts.Gameplay{
 				countdownClock.text = String.Format("0:{0:D2}", time.Seconds);
 			}
 
-			// Returns remaining seconds, not days, despite the caller's variable name.
 			return remaining;
 		}
 
