@@ -13,7 +13,7 @@ public class ActiveMatchController : MonoBehaviour
 
     #region Inspector Elements
     /// <summary>
-    /// Not read in the listing code shown.
+    /// Not read by the listing code.
     /// </summary>
     [SerializeField]
     int listingsPerPage = 10;

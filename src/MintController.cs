@@ -58,10 +58,9 @@ public class MintController : MonoBehaviour
     /// </summary>
     public void OnTokenPressed(int token_type)
     {
-        double total_diff;
         var now = DateTime.Now;
         var difference = now - lastMint;
-        total_diff = difference.TotalSeconds;
+        double total_diff = difference.TotalSeconds;
 
         // Don't let users buy tokens within MINT_WAIT seconds
         if (total_diff > MINT_WAIT)

@@ -90,7 +90,7 @@ public class RegisterMenu : MonoBehaviour
             ShowValidationMessage(Lang.Say("email_invalid"));
             return;
         }
-        if (password.text.Length < 5)
+        if (password.text.Length < RSBE.PASSWORD_MIN_LENGTH)
         {
             ShowValidationMessage(Lang.Say("password_length_error"));
             return;

@@ -65,7 +65,7 @@ namespace Roshambo.Scripts.Gameplay{
 		IEnumerator AnimatedFlipRoutine(){
 			// Captures the starting scale so the card returns to it even if it was scaled up by
 			// pickUp or Place.
-			Vector3 scale = 1 * transform.localScale;
+			Vector3 scale = transform.localScale;
 			while (transform.localScale.x > .01f * scale.x){  // flip to zero on the x axis
 				// Lerping by deltaTime/.1 closes most of the gap in about a tenth of a second; the
 				// loop ends once the width is under 1% of the start.

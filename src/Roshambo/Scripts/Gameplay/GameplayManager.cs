@@ -215,7 +215,7 @@ namespace Roshambo.Scripts.Gameplay{
 			startTime = match.LastMoveTime();
 			// The round ends roundLength plus a 5 second grace after the last move, e.g. a 60 s
 			// round ends 65 s after it.
-			endTime = startTime.AddSeconds((match.roundLength + 5));  // 5 seconds grace
+			endTime = startTime.AddSeconds(match.roundLength + BUFFER_TIME);  // seconds of grace
 		}
 
 		// Debugging update round method
@@ -472,7 +472,7 @@ namespace Roshambo.Scripts.Gameplay{
 				//ROUND NOT OVER, INITIATE NEXT ROUND
 				//Call up any functions in the begin round, eg. timers
 				startTime = match.LastMoveTime();
-				endTime = startTime.AddSeconds(match.roundLength + 5); 
+				endTime = startTime.AddSeconds(match.roundLength + BUFFER_TIME); 
 				BeginRound();
 			}
 		}
